@@ -5,13 +5,11 @@ using UnityEngine;
 /// </summary>
 public class TutorialTrigger : MonoBehaviour
 {
-    Transform tutorial;
+    public Transform tutorial;
     void OnTriggerEnter2D(Collider2D collision)
     {
         if (collision.transform.CompareTag("Player"))
         {
-            // Nothing in this class assigns tutorial, so a reference must exist before the player
-            // enters.
             tutorial.gameObject.SetActive(true);
         }
     }
