@@ -198,9 +198,9 @@ public class DialogueManager : MonoBehaviour
         partnerText.text = actualSubject.reactions[situation].reactionText;
 
         StartCoroutine(NewSubject());
-        // Int Random.Range excludes 2, so only items 0 and 1 take answer damage; damages must have
-        // one entry per type.
-        OnItemBroke(Random.Range(0, 2), damages[situation]);
+        // Int Random.Range excludes 3, so any of items 0, 1 and 2 can take answer damage; damages
+        // must have one entry per type.
+        OnItemBroke(Random.Range(0, 3), damages[situation]);
     }
 
     IEnumerator NewSubject()
