@@ -355,10 +355,9 @@ public class DialogueManager : MonoBehaviour
             gameOverStarted = true;
         }
 
-        if (Input.GetKeyDown(KeyCode.Mouse0))
+        if (Input.GetKeyDown(KeyCode.Mouse0) && actualEndIndex < deadEnding.Length)
         {
-            // Each click shows the next dead-ending line; clicks after the last one would index
-            // past the array.
+            // Each click shows the next dead-ending line; clicks after the last one do nothing.
             playerText.text = deadEnding[actualEndIndex];
 
             actualEndIndex++;
