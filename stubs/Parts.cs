@@ -28,11 +28,12 @@ namespace UnityEngine
     {
     }
 
-    public class ParticleSystem : Component
+    /// <summary>
+    /// The stand-in's one way to start and stop what plays: particles and sounds.
+    /// </summary>
+    public abstract class PlayingPart : Component
     {
-        float rate;
         public bool isPlaying { get; private set; }
-        public EmissionModule emission => new EmissionModule(this);
 
         public void Play()
         {
@@ -45,6 +46,12 @@ namespace UnityEngine
             isPlaying = false;
             Engine.Show(gameObject, gameObject.name + " stopped");
         }
+    }
+
+    public class ParticleSystem : PlayingPart
+    {
+        float rate;
+        public EmissionModule emission => new EmissionModule(this);
 
         /// <summary>
         /// A copy that writes through to its system.
@@ -66,22 +73,9 @@ namespace UnityEngine
     {
     }
 
-    public class AudioSource : Component
+    public class AudioSource : PlayingPart
     {
         public AudioClip clip;
-        public bool isPlaying { get; private set; }
-
-        public void Play()
-        {
-            isPlaying = true;
-            Engine.Show(gameObject, gameObject.name + " started");
-        }
-
-        public void Stop()
-        {
-            isPlaying = false;
-            Engine.Show(gameObject, gameObject.name + " stopped");
-        }
     }
 }
 
