@@ -31,6 +31,17 @@ public class BodyManager : MonoBehaviour
         speaker.clip = clip;
     }
 
+    void OnDestroy()
+    {
+        // The events outlive the scene, so an ended BodyManager leaves them before it is gone.
+        DialogueManager.OnItemBroke -= BreakItem;
+
+        ThirdOrgan.OnThirdItemDestroyed -= DestroyItem;
+
+        Item.OnItemDestroyed -= DestroyItem;
+        Item.OnItemFixed -= FixItem;
+    }
+
     void Update()
     {
         if (Input.GetKeyDown(KeyCode.Escape))

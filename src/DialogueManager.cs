@@ -81,6 +81,11 @@ public class DialogueManager : MonoBehaviour
         BodyManager.OnDeath += PlayerDead;
     }
 
+    void OnDestroy()
+    {
+        BodyManager.OnDeath -= PlayerDead;
+    }
+
     void Update()
     {
         if (!introFinished)
@@ -199,8 +204,8 @@ public class DialogueManager : MonoBehaviour
 
         StartCoroutine(NewSubject());
         // Int Random.Range excludes 3, so any of items 0, 1 and 2 can take answer damage; damages
-        // must have one entry per type.
-        OnItemBroke(Random.Range(0, 3), damages[situation]);
+        // must have one entry per type. The dialogue scene alone, after Escape, has no body to damage.
+        OnItemBroke?.Invoke(Random.Range(0, 3), damages[situation]);
     }
 
     IEnumerator NewSubject()

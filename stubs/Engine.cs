@@ -23,7 +23,7 @@ namespace UnityEngine
         public string tag = "Untagged";
         public readonly Transform transform;
         internal readonly List<Component> components = new List<Component>();
-        internal bool loaded;
+        internal bool loaded, ended;
 
         public GameObject(string name)
         {
@@ -45,7 +45,7 @@ namespace UnityEngine
 
         public T AddComponent<T>() where T : Component, new()
         {
-            T component = new T { gameObject = this };
+            T component = new T { holder = this };
             components.Add(component);
             if (component is MonoBehaviour script)
             {
@@ -62,7 +62,10 @@ namespace UnityEngine
 
     public class Component : Object
     {
-        public GameObject gameObject { get; internal set; }
+        internal GameObject holder;
+
+        // As in the engine, a part whose scene has ended may no longer be used.
+        public GameObject gameObject => holder.ended ? throw new MissingReferenceException(holder.name + " has been destroyed") : holder;
         public Transform transform => gameObject.transform;
 
         public T GetComponent<T>()
@@ -99,6 +102,13 @@ namespace UnityEngine
         public void StartCoroutine(IEnumerator routine)
         {
             Engine.Run(this, routine);
+        }
+    }
+
+    public class MissingReferenceException : Exception
+    {
+        public MissingReferenceException(string message) : base(message)
+        {
         }
     }
 
@@ -260,7 +270,8 @@ namespace UnityEngine
         {
             if (!additive)
             {
-                objects.ForEach(o => o.loaded = false);
+                scripts.ToList().ForEach(s => Call(s, "OnDestroy"));
+                objects.ForEach(o => (o.loaded, o.ended) = (false, true));
                 objects.Clear();
                 scripts.Clear();
                 pending.Clear();
@@ -342,7 +353,7 @@ namespace UnityEngine
         static void Call(MonoBehaviour script, string message, params object[] arguments)
         {
             const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
-            for (Type type = script.GetType(); script.gameObject.loaded && type != typeof(MonoBehaviour); type = type.BaseType)
+            for (Type type = script.GetType(); script.holder.loaded && type != typeof(MonoBehaviour); type = type.BaseType)
             {
                 MethodInfo method = type.GetMethod(message, flags);
                 if (method != null)
@@ -373,13 +384,13 @@ namespace UnityEngine
             bool more = false;
             try
             {
-                more = routine.owner.gameObject.loaded && routine.body.MoveNext();
+                more = routine.owner.holder.loaded && routine.body.MoveNext();
             }
             catch (Exception e)
             {
                 Console.Error.WriteLine(e);
             }
-            if (more && routine.owner.gameObject.loaded)
+            if (more && routine.owner.holder.loaded)
             {
                 routine.due = now + ((routine.body.Current as WaitForSeconds)?.seconds ?? 0);
             }

@@ -227,6 +227,9 @@ public class JobTests
         Assert.Contains("gameOverUI shown", Play("click"));
         Assert.Equal("", Play("click", "wait 4.8"));
         Assert.Contains("scene 0 loaded", Play("wait 0.2"));
+        // The ended scenes' managers must not hear the next game's organs and death.
+        Intro();
+        Assert.Contains("playerText: ...", Play("wait 31"));
     }
 
     [Fact]
