@@ -213,6 +213,8 @@ public class DialogueManager : MonoBehaviour
         // The partner's reaction stays visible for 2 seconds before the next subject of the same
         // type appears.
         yield return new WaitForSeconds(2);
+        // The next subject gets its full subjectTime.
+        subjectTimer = 0;
 
         SubjectType subject = (SubjectType)situation;
         GetSubject(subject);
