@@ -34,7 +34,7 @@ public class FirstOrgan : Item
         {
             emission.rateOverTime = 6;
         }
-        else if (breakTimer >= breakTime / 2)
+        else if (breakTimer >= breakTime / 2f)
         {
             emission.rateOverTime = 3;
         }

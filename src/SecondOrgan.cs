@@ -24,7 +24,7 @@ public class SecondOrgan : Item
             // Animation speed tracks wear: stopped when broken, double past half of breakTime.
             anim.speed = 0;
         }
-        else if (breakTimer >= breakTime / 2)
+        else if (breakTimer >= breakTime / 2f)
         {
             anim.speed = 2;
         }
