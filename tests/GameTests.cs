@@ -10,14 +10,14 @@ using Object = UnityEngine.Object;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>
-/// One test a job of the game, played through the example host's scenes and commands.
+/// One test for each thing the game does, played through the example host's scenes and commands.
 /// </summary>
-public class JobTests
+public class GameTests
 {
     readonly StringWriter output = new StringWriter();
     readonly StringWriter errors = new StringWriter();
 
-    public JobTests()
+    public GameTests()
     {
         Console.SetOut(output);
         Console.SetError(errors);
