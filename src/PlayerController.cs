@@ -87,7 +87,6 @@ public class PlayerController : MonoBehaviour
         velocity.y = Mathf.MoveTowards(velocity.y, desiredVelocity.y, maxSpeedChange);
 
         body.velocity = velocity;
-        body.velocity = velocity;
     }
 
     void OnTriggerStay2D(Collider2D collision)
