@@ -216,8 +216,7 @@ public class DialogueManager : MonoBehaviour
         // The next subject gets its full subjectTime.
         subjectTimer = 0;
 
-        SubjectType subject = (SubjectType)situation;
-        GetSubject(subject);
+        GetSubject((SubjectType)situation);
     }
 
     void CicleIntro()
