@@ -246,9 +246,8 @@ public class DialogueManager : MonoBehaviour
             if (actualIntro == introDialogues.Length)
             {
                 introFinished = true;
-                // Index 0 is SubjectType.good, so the conversation always opens with a good
-                // subject.
-                GetSubject(0); //Here start the Conversation
+                // The conversation always opens with a good subject.
+                GetSubject(SubjectType.good); //Here start the Conversation
                 // Organs start wearing only after this event, so nothing breaks during the intro.
                 OnConversationStarted();
             }
