@@ -24,10 +24,10 @@ public class DialogueManager : MonoBehaviour
     [Header("Intro Dialogues")]
     [TextArea]
     public string[] introDialogues;
+    bool introFinished;
     /// <summary>
     /// Start already shows intro line 0, so CicleIntro begins at index 1.
     /// </summary>
-    bool introFinished;
     int actualIntro;
 
     [Header("EndDialogues")]

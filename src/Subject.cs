@@ -1,10 +1,10 @@
 using UnityEngine;
 
+/// <summary>
+/// Values are used as indexes into damages and reactions, so this order must match.
+/// </summary>
 public enum SubjectType
 {
-    /// <summary>
-    /// Values are used as indexes into damages and reactions, so this order must match.
-    /// </summary>
     good, bad, fallimentare
 }
 
